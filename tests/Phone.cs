@@ -1,0 +1,35 @@
+using System.Diagnostics;
+using System.Reflection;
+
+namespace Program.Tests;
+
+/// <summary>A fresh PHONE_DIR; Start runs the built app on it with launch arguments and commands on standard input.</summary>
+sealed class Phone
+{
+    static readonly string AppDll = typeof(Phone).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "AppDll").Value!;
+
+    public string Dir { get; } = Directory.CreateTempSubdirectory("phone").FullName;
+    public int ExitCode { get; private set; }
+
+    public string PathOf(string name) => Path.Combine(Dir, name);
+
+    /// <summary>What the app printed, split into screens (each from its `==` header to the next).</summary>
+    public string[] Start(string commands, string arguments = "", string? wrapper = null)
+    {
+        var start = new ProcessStartInfo(wrapper ?? "dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
+        if (wrapper != null)
+            start.ArgumentList.Add("dotnet");
+        start.ArgumentList.Add(AppDll);
+        foreach (var argument in arguments.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+            start.ArgumentList.Add(argument);
+        start.Environment["PHONE_DIR"] = Dir;
+        using var app = Process.Start(start)!;
+        app.StandardInput.Write(commands);
+        app.StandardInput.Close();
+        var output = app.StandardOutput.ReadToEndAsync();
+        if (!app.WaitForExit(60_000))
+            app.Kill(true);
+        ExitCode = app.ExitCode;
+        return ("\n" + output.Result).Split("\n== ").Skip(1).Select(screen => "== " + screen).ToArray();
+    }
+}
