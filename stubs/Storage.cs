@@ -66,7 +66,7 @@ namespace Windows.Storage
         static object FromJson(JsonElement json) => json.ValueKind switch
         {
             JsonValueKind.Object => json.EnumerateObject().Aggregate(new ApplicationDataCompositeValue(), (composite, p) => { composite.Map[p.Name] = FromJson(p.Value); return composite; }),
-            JsonValueKind.Number => json.TryGetInt32(out var whole) ? whole : json.GetDouble(),
+            JsonValueKind.Number => json.TryGetInt32(out var whole) ? (object)whole : json.GetDouble(),
             JsonValueKind.True => true,
             JsonValueKind.False => false,
             _ => json.GetString()
