@@ -178,6 +178,16 @@ namespace XashWP
         public MainPage()
         {
             this.InitializeComponent();
+            Loaded += OnLoaded;
+            argsBox.TextChanged += argsBox_TextChanged;
+            checkForUpdatesCheck.Checked += settingCheck_Changed;
+            checkForUpdatesCheck.Unchecked += settingCheck_Changed;
+            enableImmersiveModeCheck.Checked += settingCheck_Changed;
+            enableImmersiveModeCheck.Unchecked += settingCheck_Changed;
+            pixelFormatList.SelectionChanged += pixelFormatList_SelectionChanged;
+            renderSizeSlider.ValueChanged += renderSizeSlider_ValueChanged;
+            lookSlider.ValueChanged += lookSlider_ValueChanged;
+            moveSlider.ValueChanged += moveSlider_ValueChanged;
         }
 
         protected override void OnNavigatedTo(NavigationEventArgs e)

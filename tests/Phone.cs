@@ -11,17 +11,16 @@ sealed class Phone
     public string Dir { get; } = Directory.CreateTempSubdirectory("phone").FullName;
     public int ExitCode { get; private set; }
 
+    /// <summary>Runs the app in a network namespace of its own with no network (root's `unshare -n`).</summary>
+    public static readonly string[] Offline = ["unshare", "-n"];
+
     public string PathOf(string name) => Path.Combine(Dir, name);
 
     /// <summary>What the app printed, split into screens (each from its `==` header to the next).</summary>
-    public string[] Start(string commands, string arguments = "", string? wrapper = null)
+    public string[] Start(string commands, string arguments = "", params string[] wrapper)
     {
-        var start = new ProcessStartInfo(wrapper ?? "dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
-        if (wrapper != null)
-            start.ArgumentList.Add("dotnet");
-        start.ArgumentList.Add(AppDll);
-        foreach (var argument in arguments.Split(' ', StringSplitOptions.RemoveEmptyEntries))
-            start.ArgumentList.Add(argument);
+        var command = wrapper.Concat(["dotnet", AppDll]).Concat(arguments.Split(' ', StringSplitOptions.RemoveEmptyEntries)).ToList();
+        var start = new ProcessStartInfo(command[0], command.Skip(1)) { RedirectStandardInput = true, RedirectStandardOutput = true };
         start.Environment["PHONE_DIR"] = Dir;
         using var app = Process.Start(start)!;
         app.StandardInput.Write(commands);
