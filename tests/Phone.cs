@@ -10,6 +10,7 @@ sealed class Phone
 
     public string Dir { get; } = Directory.CreateTempSubdirectory("phone").FullName;
     public int ExitCode { get; private set; }
+    public string Output { get; private set; } = "";
 
     /// <summary>Runs the app in a network namespace of its own with no network (root's `unshare -n`).</summary>
     public static readonly string[] Offline = ["unshare", "-n"];
@@ -29,6 +30,7 @@ sealed class Phone
         if (!app.WaitForExit(60_000))
             app.Kill(true);
         ExitCode = app.ExitCode;
-        return ("\n" + output.Result).Split("\n== ").Skip(1).Select(screen => "== " + screen).ToArray();
+        Output = output.Result;
+        return ("\n" + Output).Split("\n== ").Skip(1).Select(screen => "== " + screen).ToArray();
     }
 }
