@@ -15,6 +15,9 @@ sealed class Phone
     /// <summary>Runs the app in a network namespace of its own with no network (root's `unshare -n`).</summary>
     public static readonly string[] Offline = ["unshare", "-n"];
 
+    /// <summary>As Offline, but with a link up, so the phone has a network from which no address can be reached.</summary>
+    public static readonly string[] Unreachable = [.. Offline, "sh", "-c", "ip link add v0 type veth peer name v1 && ip link set v0 up && ip link set v1 up && exec \"$@\"", "sh"];
+
     public string PathOf(string name) => Path.Combine(Dir, name);
 
     /// <summary>What the app printed, split into screens (each from its `==` header to the next).</summary>
