@@ -20,9 +20,8 @@ namespace Windows.UI.Xaml
 
     public sealed class UnhandledExceptionEventArgs
     {
-        internal UnhandledExceptionEventArgs(Exception exception) { Exception = exception; }
-        public Exception Exception { get; }
-        public string Message => Exception.Message;
+        internal UnhandledExceptionEventArgs(Exception exception) { Message = exception.Message; }
+        public string Message { get; }
         public bool Handled { get; set; }
     }
 
@@ -32,7 +31,7 @@ namespace Windows.UI.Xaml
     {
         public Application() { Current = this; }
 
-        public static Application Current { get; private set; }
+        internal static Application Current { get; private set; }
 
         public event UnhandledExceptionEventHandler UnhandledException;
 

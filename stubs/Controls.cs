@@ -46,7 +46,7 @@ namespace Windows.UI.Text
 
 namespace Windows.UI.Core
 {
-    public enum CoreDispatcherPriority { Low = -1, Normal = 0, High = 1 }
+    public enum CoreDispatcherPriority { Normal = 0 }
 
     public delegate void DispatchedHandler();
 
@@ -74,7 +74,7 @@ namespace Windows.UI.Xaml
     public enum HorizontalAlignment { Left, Center, Right, Stretch }
     public enum VerticalAlignment { Top, Center, Bottom, Stretch }
     public enum TextWrapping { NoWrap = 1, Wrap = 2 }
-    public enum GridUnitType { Auto, Pixel, Star }
+    public enum GridUnitType { Auto, Star = 2 }
 
     public record struct Thickness(double Left, double Top, double Right, double Bottom)
     {
@@ -138,7 +138,7 @@ namespace Windows.UI.Xaml
 
 namespace Windows.UI.Xaml.Media
 {
-    public enum Stretch { None, Fill, Uniform, UniformToFill }
+    public enum Stretch { Uniform = 2 }
 
     public class Brush { }
 
@@ -245,7 +245,7 @@ namespace Windows.UI.Xaml.Controls.Primitives
 
 namespace Windows.UI.Xaml.Controls
 {
-    public enum ScrollBarVisibility { Disabled, Auto, Hidden, Visible }
+    public enum ScrollBarVisibility { Disabled, Auto }
     public enum ContentDialogResult { None, Primary, Secondary }
 
     public sealed class TextChangedEventArgs : RoutedEventArgs { }
@@ -313,8 +313,8 @@ namespace Windows.UI.Xaml.Controls
 
     public class ScrollViewer : ContentControl
     {
-        public ScrollBarVisibility VerticalScrollBarVisibility { get; set; } = ScrollBarVisibility.Visible;
-        public ScrollBarVisibility HorizontalScrollBarVisibility { get; set; } = ScrollBarVisibility.Disabled;
+        public ScrollBarVisibility VerticalScrollBarVisibility { get; set; }
+        public ScrollBarVisibility HorizontalScrollBarVisibility { get; set; }
     }
 
     public sealed class TextBlock : FrameworkElement
@@ -330,7 +330,7 @@ namespace Windows.UI.Xaml.Controls
     public sealed class Image : FrameworkElement
     {
         public ImageSource Source { get; set; }
-        public Stretch Stretch { get; set; } = Stretch.Uniform;
+        public Stretch Stretch { get; set; }
     }
 
     public class Button : ButtonBase { }

@@ -113,7 +113,7 @@ namespace Windows.UI.StartScreen
 namespace Windows.Graphics.Display
 {
     [Flags]
-    public enum DisplayOrientations { None = 0, Landscape = 1, Portrait = 2 }
+    public enum DisplayOrientations { Landscape = 1, Portrait = 2 }
 
     public sealed class DisplayInformation
     {
@@ -135,7 +135,7 @@ namespace Windows.Graphics.Display
 
 namespace Windows.UI.ViewManagement
 {
-    public enum ApplicationViewBoundsMode { UseVisible, UseCoreWindow }
+    public enum ApplicationViewBoundsMode { UseCoreWindow = 1 }
 
     public sealed class StatusBar
     {
@@ -203,7 +203,7 @@ namespace Windows.System
 
 namespace Windows.Networking.Connectivity
 {
-    public enum NetworkConnectivityLevel { None, LocalAccess, ConstrainedInternetAccess, InternetAccess }
+    public enum NetworkConnectivityLevel { InternetAccess = 3 }
 
     public static class NetworkInformation
     {

@@ -109,7 +109,6 @@ namespace Windows.Storage
         internal StorageFolder(string path) { Path = path; }
 
         public string Path { get; }
-        public string Name => global::System.IO.Path.GetFileName(Path);
 
         string Child(string name) => global::System.IO.Path.Combine(Path, name);
 
@@ -170,7 +169,7 @@ namespace Windows.Storage
 
 namespace Windows.Storage.Pickers
 {
-    public enum PickerViewMode { List, Thumbnail }
+    public enum PickerViewMode { Thumbnail = 1 }
     public enum PickerLocationId { PicturesLibrary = 6 }
 
     public sealed class FileOpenPicker
