@@ -202,7 +202,8 @@ namespace Windows.UI.Xaml
         static void Command(string line)
         {
             var words = line.Split(' ', 3);
-            var target = words.Length > 1 && int.TryParse(words[1], out var n) && n >= 1 && n <= Actionable.Count ? Actionable[n - 1] : null;
+            var n = words.Length > 1 && int.TryParse(words[1], out var number) ? number : 0;
+            var target = n >= 1 && n <= Actionable.Count ? Actionable[n - 1] : null;
             var rest = words.Length > 2 ? words[2] : "";
             var tiles = words[0].StartsWith("tile") ? SecondaryTile.Pinned() : null;
             switch (words[0])
@@ -245,8 +246,8 @@ namespace Windows.UI.Xaml
                     if (tiles.Count == 0)
                         Console.WriteLine("phone: no pinned tiles");
                     break;
-                case "tile" when int.TryParse(rest == "" && words.Length > 1 ? words[1] : "", out var t) && t >= 1 && t <= tiles.Count:
-                    Application.Current.OnLaunched(new LaunchActivatedEventArgs(tiles[t - 1].Arguments));
+                case "tile" when n >= 1 && n <= tiles.Count:
+                    Application.Current.OnLaunched(new LaunchActivatedEventArgs(tiles[n - 1].Arguments));
                     break;
                 default:
                     Console.WriteLine("phone: cannot do \"" + line + "\" here");
