@@ -483,7 +483,7 @@ namespace XashWP
                 values["args"] = tileArgsBox.Text;
                 values["auto"] = autoLaunchBox.IsChecked == true;
                 values["icon"] = draft.IconUri ?? "";
-                ApplicationData.Current.LocalSettings.Values["tileDraft"] = values;
+                ApplicationData.Current.LocalSettings.Values[TileDraft.SettingsKey] = values;
                 dialog.Hide();
                 var picker = new FileOpenPicker();
                 picker.ViewMode = PickerViewMode.Thumbnail;
