@@ -422,8 +422,6 @@ namespace XashWP
                     }
                     await DeleteTileIconAsync(draft.IconUri);
                     draft.IconUri = TileIconUriPrefix + fileName;
-                    buffer = null;
-                    fileName = null;
                 }
                 catch (Exception)
                 {
@@ -503,7 +501,7 @@ namespace XashWP
                 string displayName = tileNameBox.Text;
                 string tileTag = "tileTag={0}{1}";
                 string argsString = Uri.EscapeDataString(tileArgsBox.Text);
-                string autoString = autoLaunchBox.IsChecked == true ? ("&auto=1") : "";
+                string autoString = autoLaunchBox.IsChecked == true ? "&auto=1" : "";
                 var secondaryTile = new SecondaryTile(
                     tileId, displayName, string.Format(tileTag, argsString, autoString),
                     new Uri(iconUri), TileSize.Square150x150);
